@@ -92,7 +92,20 @@ namespace LanvoRo.FamilyManager
             }
             return list;
         }
-        
+
+
+        /// <summary>
+        /// Makes the tree's selected node the view model's selection, which the menu actions read.
+        /// </summary>
+        private void FamiliesTreeView_SelectedItemChanged(object sender, RoutedPropertyChangedEventArgs<object> e)
+        {
+            _viewModel.SelectedFamiliesExtension.Clear();
+            if (e.NewValue is FamilyExtension selected)
+            {
+                _viewModel.SelectedFamiliesExtension.Add(selected);
+            }
+        }
+
         private void MenuManageTypes_Click(object sender, RoutedEventArgs e)
         {
             // Each selected family is expanded into one FamilyExtension per FamilySymbol id it

@@ -120,7 +120,7 @@ namespace LanvoRo.RenameFamily
                     // The new name is read from the row's text box through GetCellValue. Rows
                     // where no text box comes back are left out of the batch rather than renamed
                     // to an empty name.
-                    string displayName = (FamilyFiles.GetCellValue(r, 0, "FlName") as TextBox)?.Text;
+                    string displayName = (FamilyFiles.GetCellValue(r, 1, "FlName") as TextBox)?.Text;
 
                     if (displayName != null)
                     {
@@ -181,6 +181,7 @@ namespace LanvoRo.RenameFamily
                 // Raise only queues the event, so the window's result is set before the renames
                 // have run.
                 _generalEvent.Raise();
+                WriteJson();
 
                 // Setting DialogResult closes a window shown with ShowDialog. Any exception in the
                 // click, including one from here, closes the window instead.
