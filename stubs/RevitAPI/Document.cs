@@ -54,19 +54,6 @@ namespace Autodesk.Revit.DB
         private long _nextId = 1;
 
         /// <summary>
-        /// Creates an empty document with the given title.
-        /// </summary>
-        public Document(string title = "Project")
-        {
-            Title = title;
-        }
-
-        /// <summary>
-        /// Gets the document's title.
-        /// </summary>
-        public string Title { get; }
-
-        /// <summary>
         /// Gets whether a transaction is open, so that the model may be edited.
         /// </summary>
         public bool IsModifiable => OpenTransaction != null;

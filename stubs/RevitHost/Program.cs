@@ -101,7 +101,7 @@ namespace RevitHost
         private static UIDocument LoadModel(string modelPath)
         {
             var model = JObject.Parse(File.ReadAllText(modelPath));
-            var doc = new Document(Path.GetFileNameWithoutExtension(modelPath));
+            var doc = new Document();
             var categories = new Dictionary<string, Category>();
             Func<JToken, Category> category = json =>
             {

@@ -31,18 +31,18 @@ namespace LanvoRo.Tests
         [Fact]
         public void Execute_RemovesWordThenAddsPrefixAndSuffix_WhenAddTexts()
         {
-            var oldDoor = new Family(_doc, "Door_Old", _doors);
+            var oldDoor = new Family(_doc, "OldDoor", _doors);
             var gate = new Family(_doc, "Gate", _doors);
-            var handler = Handler((oldDoor, "Door_Old_Old"), (gate, "Gate"));
+            var handler = Handler((oldDoor, "OldDoorOld"), (gate, "Gate"));
             handler.AddTexts = true;
-            handler.RemoveWord = "_Old";
-            handler.PrefixName = "A-";
+            handler.RemoveWord = "Old";
+            handler.PrefixName = "Old-";
             handler.SuffixName = "-X";
 
             handler.Execute(_app);
 
-            Assert.Equal("A-Door-X", oldDoor.Name);
-            Assert.Equal("A-Gate-X", gate.Name);
+            Assert.Equal("Old-Door-X", oldDoor.Name);
+            Assert.Equal("Old-Gate-X", gate.Name);
         }
 
         [Fact]
