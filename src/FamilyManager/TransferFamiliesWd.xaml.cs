@@ -93,7 +93,6 @@ namespace LanvoRo.FamilyManager
             return list;
         }
 
-
         /// <summary>
         /// Makes the tree's selected node the view model's selection, which the menu actions read.
         /// </summary>
