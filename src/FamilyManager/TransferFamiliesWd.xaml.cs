@@ -105,6 +105,16 @@ namespace LanvoRo.FamilyManager
             }
         }
 
+        /// <summary>
+        /// Selects the node pressed with the right button before its context menu opens, so the
+        /// menu acts on that node. The press reaches the innermost node first and stops there.
+        /// </summary>
+        private void FamiliesTreeViewItem_MouseRightButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            ((TreeViewItem)sender).IsSelected = true;
+            e.Handled = true;
+        }
+
         private void MenuManageTypes_Click(object sender, RoutedEventArgs e)
         {
             // Each selected family is expanded into one FamilyExtension per FamilySymbol id it
