@@ -73,13 +73,13 @@ namespace LanvoRo.FamilyManager
         }
         /// <summary>
         /// Returns a new list copied from the view model's selection, so callers can filter it with
-        /// LINQ without touching the bound collection; with one item it takes First, with two or
-        /// more it copies all of them in order.
+        /// LINQ without touching the bound collection; with one item it takes First, with none or
+        /// two or more it copies all of them in order, so an empty selection gives an empty list.
         /// </summary>
         private List<FamilyExtension> GetSelectedExtensions()
         {
             List<FamilyExtension> list = new List<FamilyExtension>();
-            if (_viewModel.SelectedFamiliesExtension.Count < 2)
+            if (_viewModel.SelectedFamiliesExtension.Count == 1)
             {
                 list.Add(_viewModel.SelectedFamiliesExtension.First());
             }
