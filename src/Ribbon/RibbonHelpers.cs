@@ -28,7 +28,6 @@ namespace LanvoRo.Ribbon
             // The tab and all panel lookups use the same configured name, so the panels land on
             // the tab created here.
             string tabName = AppConfig.Instance.RibbonName;
-            string ribbonName = AppConfig.Instance.RibbonName;
 
             // Create Tab
             try
@@ -36,20 +35,18 @@ namespace LanvoRo.Ribbon
                 // Failures when creating the tab, such as when a tab with that name already
                 // exists, are swallowed. Panel creation below then still runs against the existing
                 // tab.
-                app.CreateRibbonTab(ribbonName);
+                app.CreateRibbonTab(tabName);
             }
             catch { }
 
-            // ===============================
-            // 2. Create Ribbon Panel
-            // ===============================
+            // Create Ribbon Panel
             string panelName = "Family Nexus";
             RibbonPanel tabPanel = app.CreateRibbonPanel(tabName, panelName);
 
             // Create a Button
             string dllPath = System.IO.Path.Combine(AppConfig.Instance.DllFolder, AppConfig.Instance.AppName + ".dll");
 
-            PushButtonData ibtnCreateCombinedCommand = ribbonUtils.CreatePushButtonData(
+            PushButtonData familyManagerButton = ribbonUtils.CreatePushButtonData(
                 "FamManager",
                 "Family Nexus",
                 dllPath,
@@ -58,11 +55,11 @@ namespace LanvoRo.Ribbon
                 "Manage your families",
                 AppConfig.Instance.HelperPath
             );
-            tabPanel.AddItem(ibtnCreateCombinedCommand);
+            tabPanel.AddItem(familyManagerButton);
 
             // Create a Button
 
-            PushButtonData ibtnCommand1 = ribbonUtils.CreatePushButtonData(
+            PushButtonData selectionFilterButton = ribbonUtils.CreatePushButtonData(
                 "SelectionFilter",
                 "Selection Filter",
                 dllPath,
@@ -71,11 +68,9 @@ namespace LanvoRo.Ribbon
                 "Quick filter your selection",
                 AppConfig.Instance.HelperPath
             );
-            tabPanel.AddItem(ibtnCommand1);
+            tabPanel.AddItem(selectionFilterButton);
 
-            // ===============================
-            // 3. Create ABOUT Ribbon Panel
-            // ===============================
+            // Create ABOUT Ribbon Panel
             RibbonPanel aboutPanel = app.GetRibbonPanels(tabName).FirstOrDefault(p => p.Name == "About");
 
             if (aboutPanel == null)
@@ -87,7 +82,7 @@ namespace LanvoRo.Ribbon
             // while adding it is ignored so startup still succeeds.
             try
             {
-                PushButtonData pushButtonData3 = ribbonUtils.CreatePushButtonData(
+                PushButtonData supportButton = ribbonUtils.CreatePushButtonData(
                     "InformationLanvoRo3",
                     "Support",
                     dllPath,
@@ -95,7 +90,7 @@ namespace LanvoRo.Ribbon
                     "AboutMe32x32.png",
                     "Information"
                 );
-                aboutPanel.AddItem(pushButtonData3);
+                aboutPanel.AddItem(supportButton);
             }
             catch (Exception)
             {
