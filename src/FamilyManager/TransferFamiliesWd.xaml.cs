@@ -121,43 +121,40 @@ namespace LanvoRo.FamilyManager
             // reports; ids that don't resolve to a FamilySymbol in the document are skipped, so
             // the type dialog receives type nodes only.
             var familyExtensions = GetSelectedExtensions().Where(ext => ext.Family != null).ToList();
-            List<FamilyExtension> mySelectedFamily = new List<FamilyExtension>();
+            List<FamilyExtension> familyTypes = new List<FamilyExtension>();
             foreach (var familyExtension in familyExtensions)
             {
                 var family = familyExtension.Family;
-                var listFamSymId = family.GetFamilySymbolIds();
-                foreach (var symId in listFamSymId)
+                foreach (var symId in family.GetFamilySymbolIds())
                 {
                     if (_viewModel.Doc.GetElement(symId) is FamilySymbol symbol)
                     {
-                        mySelectedFamily.Add(new FamilyExtension(symbol));
+                        familyTypes.Add(new FamilyExtension(symbol));
                     }
                 }
             }
 
             // ShowDialog blocks this window until the type dialog closes; any model edits the
             // dialog makes go through the shared external event.
-            var wd = new FamilyType.FamilyTypeWd(_viewModel.Doc, mySelectedFamily, _generalEvent, _generalHandler);
-            var dialogRs = wd.ShowDialog();
+            var wd = new FamilyType.FamilyTypeWd(_viewModel.Doc, familyTypes, _generalEvent, _generalHandler);
+            wd.ShowDialog();
         }
         private void ReNameTypes_Click(object sender, RoutedEventArgs e)
         {
             // Selected type nodes are passed straight to the same dialog that Manage Types uses,
             // without expanding anything.
             var extensions = GetSelectedExtensions().Where(ext => ext.FamilySymbol != null).ToList();
-            ;
 
             var wd = new FamilyType.FamilyTypeWd(_viewModel.Doc, extensions, _generalEvent, _generalHandler);
-            var dialogRs = wd.ShowDialog();
+            wd.ShowDialog();
         }
 
         private void RenameFamily_Click(object sender, RoutedEventArgs e)
         {
             var extensions = GetSelectedExtensions().Where(ext => ext.Family != null).ToList();
-            ;
 
             var wd = new RenameFamilyInProjectWd(_viewModel, extensions, _generalEvent, _generalHandler);
-            var dialogRs = wd.ShowDialog();
+            wd.ShowDialog();
         }
 
         private void MenuDelete_Click(object sender, RoutedEventArgs e)
@@ -457,7 +454,7 @@ namespace LanvoRo.FamilyManager
                     var uiDoc = app.ActiveUIDocument;
                     var doc = uiDoc.Document;
 
-                    // 1. Ensure Symbol is Activated before placement
+                    // Ensure Symbol is Activated before placement
                     if (!symbolToPlace.IsActive)
                     {
                         // Activation gets its own committed transaction because
@@ -473,7 +470,7 @@ namespace LanvoRo.FamilyManager
 
                     try
                     {
-                        // 2. Prompt for placement
+                        // Prompt for placement
                         uiDoc.PromptForFamilyInstancePlacement(symbolToPlace);
                     }
                     catch (Autodesk.Revit.Exceptions.OperationCanceledException)
