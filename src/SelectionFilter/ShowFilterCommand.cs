@@ -206,8 +206,7 @@ namespace LanvoRo.SelectionFilter
                 }
             }
 
-            var sortedResult = result.OrderBy(c => c.Name).ToList();
-            return sortedResult;
+            return result.OrderBy(c => c.Name).ToList();
         }
     }
 
